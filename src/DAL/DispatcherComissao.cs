@@ -16,6 +16,8 @@ namespace IXTEREN.Cmss.DAL
         private const string PROC_CONSULTAR_COMISSAO_SINTETICA = "JD_SP_BPOCMSS_CALCULAR_COMISSAO_SINTETICA_V7";
         private const string PROC_CONSULTAR_COMISSAO_ANALITICA = "IXTEREN_CMSS_CALCULAR_COMISSAO_ANALITICA_V6";
         private const string PROC_BPOCMSS_CALCULAR_COMISSAO_PAGA = "IXTEREN_CMSS_CALCULAR_COMISSAO_PAGA_V1";
+        private const string PROC_PAGAMENTO_CONSULTA_ID = "JD_SP_BPOCMSS_PAGAMENTO_CONSULTA_ID";
+        private const string PROC_PAGAMENTO_ULTIMO_STATUSQI = "JD_SP_BPOCMSS_PAGAMENTO_ULTIMO_STATUSQI";
 
         #endregion
 
@@ -177,6 +179,41 @@ namespace IXTEREN.Cmss.DAL
 
             return AcessoTabelasCMSS.ObterRegistros(PROC_BPOCMSS_CALCULAR_COMISSAO_PAGA, ref parameters);
         }
+        /// <summary>
+        /// Pagamentos do comissionado com o id informado.
+        /// </summary>
+        public System.Collections.Generic.List<PagamentoComissao> ConsultarPagamentosComissionadoPorID(int pCodigoComissionado, int pIdPagamento)
+        {
+            object[] parameters = new object[] { pCodigoComissionado, pIdPagamento };
+            DataSet ds = AcessoTabelasCMSS.ObterRegistros(PROC_PAGAMENTO_CONSULTA_ID, ref parameters);
+            return ds.Tables[0].Rows.Cast<DataRow>().Select(PreencherDataSetPagamento).ToList();
+        }
+
+        /// <summary>
+        /// Último pagamento do comissionado com o status QI informado; null quando não há.
+        /// </summary>
+        public PagamentoComissao ConsultarUltimoPagamentoStatusQI(int pCodigoComissionado, TiposCmss.StatusPixQI pStatusQI)
+        {
+            object[] parameters = new object[] { pCodigoComissionado, (int)pStatusQI };
+            DataSet ds = AcessoTabelasCMSS.ObterRegistros(PROC_PAGAMENTO_ULTIMO_STATUSQI, ref parameters);
+            return ValidaConteudoDataSet(ds) ? PreencherDataSetPagamento(ds.Tables[0].Rows[0]) : null;
+        }
+
+        private PagamentoComissao PreencherDataSetPagamento(DataRow dr)
+        {
+            return new PagamentoComissao
+            {
+                IdPagamento = dr.FieldToInt("PCIDPGTO"),
+                ValorPagamento = dr.FieldToDouble("PCVLRPGTO"),
+                DataPagamento = dr.FieldToDateTime("PCDTPGTO"),
+                StatusQI = (TiposCmss.StatusPixQI)dr.FieldToInt("PCSTATUSQI"),
+                Observacao = dr.FieldToString("PCOBSERVACAO"),
+                UsuarioResponsavel = dr.FieldToString("PCCUSUPGTO"),
+                ChavePix = string.IsNullOrWhiteSpace(dr.FieldToString("PCCHAVEPIX")) ? Guid.Empty : Guid.Parse(dr.FieldToString("PCCHAVEPIX")),
+                ChaveQI = string.IsNullOrWhiteSpace(dr.FieldToString("PCCHAVEQI")) ? Guid.Empty : Guid.Parse(dr.FieldToString("PCCHAVEQI"))
+            };
+        }
+
         /// <summary>
         /// Maps one detailed row. Optional columns are read only when present, so older result sets
         /// without them still load with default values.
