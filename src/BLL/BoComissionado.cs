@@ -258,7 +258,7 @@ namespace IXTEREN.Cmss.BLL
 					}
 				}
 
-				List<RegraComissaoTabela> objTabelasRetorno = new(), objTabelasRegras = new();
+				List<RegraComissaoTabela> objTabelasRetorno = new();
 
 				if (regrasComissionados != null && regrasComissionados.Count > 0)
 				{
@@ -269,6 +269,9 @@ namespace IXTEREN.Cmss.BLL
 						var regras = dspRegra.ConsultarRegrasComissaoPromotora(promotora.CodigoBackOffice, promotora.CodigoPromotora, DateTime.Now.Date);
 						var regrasPromotoraRef = regras.Select(x => x.CodigoRegra).Distinct().ToList();
 						List<RegraComissao> regrasCompletasPromotora = new();
+						// Tables already considered for each rule, kept per target partner so that
+						// every partner gets its own copy.
+						List<RegraComissaoTabela> objTabelasRegras = new();
 
 						foreach (var item in regrasPromotoraRef)
 						{
@@ -298,7 +301,7 @@ namespace IXTEREN.Cmss.BLL
 								}
 								else
 								{
-									// Verifica se tabela já foi considerada para esta regra
+									// Verifica se tabela já foi considerada para esta regra nesta promotora
 									if (!objTabelasRegras.Any(x => x.CodigoRegra == regra.CodigoRegra && x.CodigoBackOffice == tabela.CodigoBackOffice &&
 										x.CodigoPromotora == tabela.CodigoPromotora && x.CodigoEmpregador == tabela.CodigoEmpregador && x.CodigoTabela == tabela.CodigoTabela && x.TipoProposta == tabela.TipoProposta))
 									{

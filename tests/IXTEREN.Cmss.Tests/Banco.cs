@@ -38,9 +38,9 @@ namespace IXTEREN.Cmss.Tests
             new CmssPromotora { CodigoBackOffice = codigoBackOffice, CodigoPromotora = codigoPromotora, NomePromotora = "Promotora " + codigoPromotora };
 
         /// <summary>Includes an agent with a unique name and returns its code.</summary>
-        public static int NovoComissionado(CmssPromotoras promotoras, int vinculo = 0, bool bloqueiaPagamento = false, string banco = "001")
+        public static int NovoComissionado(CmssPromotoras promotoras, int vinculo = 0, bool bloqueiaPagamento = false, string banco = "001", string nome = null)
         {
-            string nome = "Agente " + NovoCodigo();
+            nome ??= "Agente " + NovoCodigo();
             BoComissionado bo = new BoComissionado();
             bo.IncluirComissionado(nome, "11222333000181", banco, "1234", "98765", "0", 1.5, 2, TiposCmss.TipoComissionado.Comissionado, 0, "teste",
                 promotoras, TiposCmss.TipoChavePix.Aleatoria, default, bloqueiaPagamento, "obs", TiposCmss.TipoFechamentoComissao.Mensal, vinculo);
