@@ -23,16 +23,18 @@ namespace IXTEREN.Cmss.Tests
         /// <summary>A code not used by any other test of this run.</summary>
         public static int NovoCodigo() => Interlocked.Increment(ref ultimoCodigo);
 
-        public static long Executar(string sql, params object[] valores)
+        /// <summary>The value the statement selects, else the id it inserted. Values go in as @p0, @p1...</summary>
+        public static object Valor(string sql, params object[] valores)
         {
             using MySqlConnection conn = new MySqlConnection(Environment.GetEnvironmentVariable("BPOCMSS"));
             conn.Open();
             using MySqlCommand cmd = new MySqlCommand(sql, conn);
             for (int i = 0; i < valores.Length; i++)
                 cmd.Parameters.AddWithValue("@p" + i, valores[i]);
-            object valor = cmd.ExecuteScalar();
-            return valor == null ? cmd.LastInsertedId : Convert.ToInt64(valor);
+            return cmd.ExecuteScalar() ?? cmd.LastInsertedId;
         }
+
+        public static long Executar(string sql, params object[] valores) => Convert.ToInt64(Valor(sql, valores));
 
         public static CmssPromotora Promotora(int codigoBackOffice, int codigoPromotora) =>
             new CmssPromotora { CodigoBackOffice = codigoBackOffice, CodigoPromotora = codigoPromotora, NomePromotora = "Promotora " + codigoPromotora };
