@@ -32,7 +32,7 @@ namespace IXTEREN.Cmss.DAL
 
         /// <summary>
         /// Calcula, sem gravar, as comissões de uma proposta: para cada comissionado ativo ligado ao
-        /// backoffice e à promotora, cada regra ativa e vigente na data da proposta cuja tabela
+        /// backoffice e à promotora, cada regra ativa e vigente no dia da proposta cuja tabela
         /// corresponde à proposta, e cada detalhe cujas faixas de prazo e taxa contêm os da proposta.
         /// </summary>
         public CalculosComissao CalcularComissao(int pCodigoBackOffice, int pCodigoPromotora, int pCodigoEmpregador, int pTipoProposta,
@@ -53,7 +53,9 @@ namespace IXTEREN.Cmss.DAL
 
                     if (tabela.CodigoEmpregador != pCodigoEmpregador || tabela.TipoProposta != pTipoProposta || tabela.CodigoTabela != pCodigoTabela
                         || pPrazo < detalhe.PrazoInicial || pPrazo > detalhe.PrazoFinal || pTaxaAP < detalhe.TaxaInicial || pTaxaAP > detalhe.TaxaFinal)
+                    {
                         continue;
+                    }
 
                     double valorBase = detalhe.TipoCalculo == TipoCalculoComissao.ValorLiquido ? pValorLiquido : pValorFinanciado;
                     bool percentual = detalhe.TipoValorRegraComissao == TipoValorRegraComissao.Percentual;
@@ -74,7 +76,8 @@ namespace IXTEREN.Cmss.DAL
                         DataCalculo = DateTime.Today,
                         DataAgendamento = pDataDeCadastroProp,
                         DataFechamento = Constantes.DataIndeterminada,
-                        TipoValorComissao = detalhe.TipoOperacaoComissao == TipoOperacaoComissao.PMT ? TipoValorComissao.PMT : TipoValorComissao.Unico
+                        TipoValorComissao = detalhe.TipoOperacaoComissao == TipoOperacaoComissao.PMT ? TipoValorComissao.PMT : TipoValorComissao.Unico,
+                        TipoLancamento = TipoLancamento.Credito
                     });
                 }
             }
@@ -118,7 +121,7 @@ namespace IXTEREN.Cmss.DAL
         }
 
         /// <summary>
-        /// Baixa as comissões PMT do backoffice agendadas até pDataRefBaixa e ainda não baixadas,
+        /// Baixa as comissões PMT do backoffice agendadas até o dia de pDataRefBaixa e ainda não baixadas,
         /// marcando-as com pDataCalculo.
         /// </summary>
         public void BaixarComissoesPMT(int pCodigoBackOffice, DateTime pDataRefBaixa, DateTime pDataCalculo)

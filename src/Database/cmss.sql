@@ -296,7 +296,7 @@ BEGIN
     SELECT * FROM REGRACOMISSAO_DETALHE WHERE RDCODREGRA = pCodigoRegra AND RDNRSEQ = pSequencial ORDER BY RDID;
 END$$
 
--- The active rules with a table of that back office and partner firm, valid on pDataReferencia:
+-- The active rules with a table of that back office and partner firm, valid on pDataReferencia's day:
 -- one row per rule, table and detail.
 CREATE PROCEDURE JD_SP_BPOCMSS_REGRACOMISSAO_PROMOTORA(IN pCodigoBackOffice INT, IN pCodigoPromotora INT, IN pDataReferencia DATETIME)
 BEGIN
@@ -304,7 +304,7 @@ BEGIN
         JOIN REGRACOMISSAO_TABELA T ON T.RTCODREGRA = R.RCCODREGRA AND T.RTNRSEQ = R.RCNRSEQ
         JOIN REGRACOMISSAO_DETALHE D ON D.RDCODREGRA = R.RCCODREGRA AND D.RDNRSEQ = R.RCNRSEQ
     WHERE T.RTCODBACK = pCodigoBackOffice AND T.RTCODPROM = pCodigoPromotora AND R.RCATIVO = 'S'
-        AND pDataReferencia BETWEEN R.RCDTINI AND R.RCDTFIM
+        AND DATE(pDataReferencia) BETWEEN DATE(R.RCDTINI) AND DATE(R.RCDTFIM)
     ORDER BY R.RCCODREGRA, R.RCNRSEQ, T.RTID, D.RDID;
 END$$
 
@@ -340,14 +340,14 @@ END$$
 CREATE PROCEDURE JD_SP_BPOCMSS_COMISSAO_BAIXAR_PMT(IN pCodigoBackOffice INT, IN pDataRefBaixa DATETIME, IN pDataCalculo DATETIME, IN pTipoPMT INT)
 BEGIN
     UPDATE COMISSAO SET CCDTBAIXA = pDataCalculo
-    WHERE CCCODBACK = pCodigoBackOffice AND CCTPVLR = pTipoPMT AND CCDTAGEND <= pDataRefBaixa
+    WHERE CCCODBACK = pCodigoBackOffice AND CCTPVLR = pTipoPMT AND CCDTAGEND < DATE(pDataRefBaixa) + INTERVAL 1 DAY
         AND CCDTBAIXA = '1900-01-01' AND CCDTCANC = '1900-01-01';
 END$$
 
 CREATE PROCEDURE JD_SP_BPOCMSS_COMISSAO_ESTORNAR(IN pCodigoBackOffice INT, IN pDataRefBaixa DATETIME, IN pDataCalculo DATETIME, IN pTipoPMT INT)
 BEGIN
     UPDATE COMISSAO SET CCDTBAIXA = '1900-01-01'
-    WHERE CCCODBACK = pCodigoBackOffice AND CCTPVLR = pTipoPMT AND CCDTAGEND <= pDataRefBaixa
+    WHERE CCCODBACK = pCodigoBackOffice AND CCTPVLR = pTipoPMT AND CCDTAGEND < DATE(pDataRefBaixa) + INTERVAL 1 DAY
         AND CCDTBAIXA = pDataCalculo AND CCDTFECH = '1900-01-01';
 END$$
 
@@ -376,11 +376,12 @@ END$$
 -- Summary, details and payments ------------------------------------------------------------------
 -- pTipoData, the date the period filters on: 'F' closing, 'C' calculation, 'P' payment.
 -- pStatusPgto: 'N' not paid, 'S' paid, 'T' all. Agent 0 and proposal 0 filter nothing.
+-- The summary counts a debit (CCTPLANC 2) as negative; the details list each entry as stored.
 
 CREATE PROCEDURE JD_SP_BPOCMSS_CALCULAR_COMISSAO_SINTETICA_V7(IN pCodigoComissionado INT, IN pDataInicial DATETIME, IN pDataFinal DATETIME,
     IN pTipoData CHAR(1), IN pStatusPgto CHAR(1), IN pNumeroProposta INT)
 BEGIN
-    SELECT C.CCCODCOM, M.CMNOMECOM, C.CCDTFECH, M.CMTXIR, M.CMTXISS, SUM(C.CCVLRCMSS) AS CCVLRCMSS, C.CCDTPGTO, C.CCIDPGTO
+    SELECT C.CCCODCOM, M.CMNOMECOM, C.CCDTFECH, M.CMTXIR, M.CMTXISS, SUM(CASE C.CCTPLANC WHEN 2 THEN -C.CCVLRCMSS ELSE C.CCVLRCMSS END) AS CCVLRCMSS, C.CCDTPGTO, C.CCIDPGTO
     FROM COMISSAO C JOIN COMISSIONADO M ON M.CMCODCOM = C.CCCODCOM
     WHERE C.CCDTFECH <> '1900-01-01' AND C.CCDTCANC = '1900-01-01'
         AND (pCodigoComissionado = 0 OR C.CCCODCOM = pCodigoComissionado)
@@ -421,8 +422,8 @@ END$$
 
 CREATE PROCEDURE JD_SP_BPOCMSS_PAGAMENTO_ULTIMO_STATUSQI(IN pCodigoComissionado INT, IN pStatusQI INT)
 BEGIN
-    SELECT * FROM PAGAMENTO WHERE PCCODCOM = pCodigoComissionado AND PCSTATUSQI = pStatusQI
-    ORDER BY PCDTPGTO DESC, PCIDPGTO DESC LIMIT 1;
+    SELECT * FROM (SELECT * FROM PAGAMENTO WHERE PCCODCOM = pCodigoComissionado ORDER BY PCDTPGTO DESC, PCIDPGTO DESC LIMIT 1) U
+    WHERE U.PCSTATUSQI = pStatusQI;
 END$$
 
 -- Invoices and their log -------------------------------------------------------------------------

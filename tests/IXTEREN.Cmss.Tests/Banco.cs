@@ -71,10 +71,11 @@ namespace IXTEREN.Cmss.Tests
 
         /// <summary>Records an unpaid, open commission of the agent through BoCalculoComissao.</summary>
         public static void NovaComissao(int comissionado, int backOffice, int proposta, double valor, DateTime data,
-            TiposCmss.TipoValorComissao tipoValor = TiposCmss.TipoValorComissao.Unico, string contrato = "CT", int parcela = 1)
+            TiposCmss.TipoValorComissao tipoValor = TiposCmss.TipoValorComissao.Unico, string contrato = "CT", int parcela = 1,
+            TiposCmss.TipoLancamento lancamento = TiposCmss.TipoLancamento.Credito)
         {
             new BoCalculoComissao().IncluirComissao(comissionado, proposta, contrato, parcela, 1, 1, backOffice, 0, 0, TiposCmss.TipoCalculoComissao.ValorFinanciado,
-                1, valor * 100, valor, data, data, Constantes.DataIndeterminada, tipoValor, TiposCmss.TipoLancamento.Credito, "", "Cliente", "11122233344");
+                1, valor * 100, valor, data, data, Constantes.DataIndeterminada, tipoValor, lancamento, "", "Cliente", "11122233344");
         }
 
         /// <summary>Records a payment of the agent (as the paying part of the product does) and marks the agent's closed commissions paid by it.</summary>

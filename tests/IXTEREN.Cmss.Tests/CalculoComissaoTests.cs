@@ -37,19 +37,19 @@ namespace IXTEREN.Cmss.Tests
 
             CalculoComissao calculo = Assert.Single(Calcular());
 
-            Assert.Equal((comissionado, proposta, regra, 1, backOffice, TipoCalculoComissao.ValorFinanciado, 2.5, 10000.0, 250.0, TipoValorComissao.Unico),
+            Assert.Equal((comissionado, proposta, regra, 1, backOffice, TipoCalculoComissao.ValorFinanciado, 2.5, 10000.0, 250.0, TipoValorComissao.Unico, TipoLancamento.Credito),
                 (calculo.CodigoComissionado, calculo.NumeroProposta, calculo.CodigoRegra, calculo.Sequencial, calculo.CodigoBackOffice, calculo.TipoCalculoComissao,
-                 calculo.Porcentagem, calculo.ValorBaseCalculo, calculo.ValorComissao, calculo.TipoValorComissao));
+                 calculo.Porcentagem, calculo.ValorBaseCalculo, calculo.ValorComissao, calculo.TipoValorComissao, calculo.TipoLancamento));
             Assert.True(calculo.IdRegraDetalhe > 0 && calculo.IdRegraTabela > 0);
             Assert.Empty(bo.ConsultarComissoesProposta(proposta));
         }
 
         [Fact]
-        public void CalcularComissao_FixoSobreOLiquido_DaOValorFixo()
+        public void CalcularComissao_FixoSobreOLiquido_ATardeDoUltimoDiaDaVigencia_DaOValorFixo()
         {
             NovaRegra(80, TipoValorRegraComissao.Fixo, TipoCalculoComissao.ValorLiquido);
 
-            CalculoComissao calculo = Assert.Single(Calcular());
+            CalculoComissao calculo = Assert.Single(Calcular(data: "2029-12-31 15:00"));
 
             Assert.Equal((9000.0, 80.0), (calculo.ValorBaseCalculo, calculo.ValorComissao));
         }
@@ -89,12 +89,12 @@ namespace IXTEREN.Cmss.Tests
         }
 
         [Fact]
-        public void BaixarComissoesPMT_SoAsPMTDoBackOfficeAgendadasAteAData()
+        public void BaixarComissoesPMT_SoAsPMTDoBackOfficeAgendadasAteODiaDaData()
         {
             string c = "B" + proposta;
-            DateTime agendada = new DateTime(2041, 1, 10), calculo = new DateTime(2041, 2, 1);
+            DateTime agendada = new DateTime(2041, 1, 31, 15, 0, 0), calculo = new DateTime(2041, 2, 1);
             Banco.NovaComissao(comissionado, backOffice, proposta, 10, agendada, TipoValorComissao.PMT, c + "a");
-            Banco.NovaComissao(comissionado, backOffice, proposta, 10, agendada.AddMonths(1), TipoValorComissao.PMT, c + "b");
+            Banco.NovaComissao(comissionado, backOffice, proposta, 10, agendada.AddDays(1), TipoValorComissao.PMT, c + "b");
             Banco.NovaComissao(comissionado, backOffice, proposta, 10, agendada, TipoValorComissao.Unico, c + "c");
             Banco.NovaComissao(comissionado, Banco.NovoCodigo(), proposta, 10, agendada, TipoValorComissao.PMT, c + "d");
 
@@ -111,7 +111,7 @@ namespace IXTEREN.Cmss.Tests
             Banco.NovaComissao(comissionado, backOffice, proposta, 10, new DateTime(2042, 1, 5), TipoValorComissao.PMT, c + "fechada");
             bo.BaixarComissoesPMT(backOffice, new DateTime(2042, 1, 5), calculo);
             new BoFechamento().FecharComissao(calculo);
-            Banco.NovaComissao(comissionado, backOffice, proposta, 10, new DateTime(2042, 1, 10), TipoValorComissao.PMT, c + "aberta");
+            Banco.NovaComissao(comissionado, backOffice, proposta, 10, new DateTime(2042, 1, 31, 15, 0, 0), TipoValorComissao.PMT, c + "aberta");
             bo.BaixarComissoesPMT(backOffice, new DateTime(2042, 1, 31), calculo);
 
             bo.EstornarComissoes(backOffice, new DateTime(2042, 1, 31), calculo.AddDays(1));

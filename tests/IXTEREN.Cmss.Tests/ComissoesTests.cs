@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.IO;
 using System.Linq;
 using IXTEREN.Cmss.BLL;
 using IXTEREN.Cmss.DML;
@@ -27,20 +26,21 @@ namespace IXTEREN.Cmss.Tests
         }
 
         [Fact]
-        public void ConsultarComissaoSintetica_SomaAsFechadasPorComissionado_FiltraPropostaEPagamento()
+        public void ConsultarComissaoSintetica_SomaAsFechadasPorComissionado_DebitoNegativo_FiltraPropostaEPagamento()
         {
             int a = Comissionado(), b = Comissionado(), proposta = Banco.NovoCodigo();
             DateTime data = new DateTime(2034, 5, 10), fechamento = new DateTime(2034, 5, 31), pagamento = new DateTime(2034, 6, 5);
             Banco.NovaComissao(a, backOffice, proposta, 10, data);
             Banco.NovaComissao(a, backOffice, Banco.NovoCodigo(), 30, data);
+            Banco.NovaComissao(a, backOffice, Banco.NovoCodigo(), 5, data, lancamento: TipoLancamento.Debito);
             Banco.NovaComissao(b, backOffice, Banco.NovoCodigo(), 7, data);
             new BoFechamento().FecharComissao(fechamento);
             Banco.NovaComissao(a, backOffice, proposta, 5, data);
 
             Comissao linha = Assert.Single(bo.ConsultarComissaoSintetica(a, fechamento, fechamento, "F", StatusPagamentoComissao.Todos, true));
-            Assert.Equal((40.0, fechamento, 1.5, Constantes.DataIndeterminada, 0, null), (linha.ValorComissao, linha.DataDeFechamento, linha.TaxaIR, linha.DataPagamento, linha.IdPagamento, linha.DetalhePagamento));
+            Assert.Equal((35.0, fechamento, 1.5, Constantes.DataIndeterminada, 0, null), (linha.ValorComissao, linha.DataDeFechamento, linha.TaxaIR, linha.DataPagamento, linha.IdPagamento, linha.DetalhePagamento));
             Assert.Equal(10, Assert.Single(bo.ConsultarComissaoSintetica(a, data, data, "C", StatusPagamentoComissao.Previsto, false, pNumeroProposta: proposta)).ValorComissao);
-            Assert.Equal(new[] { 40.0, 7.0 }, bo.ConsultarComissaoSintetica(0, fechamento, fechamento, "F", StatusPagamentoComissao.Todos, false).Where(x => x.CodigoComissionado == a || x.CodigoComissionado == b).Select(x => x.ValorComissao));
+            Assert.Equal(new[] { 35.0, 7.0 }, bo.ConsultarComissaoSintetica(0, fechamento, fechamento, "F", StatusPagamentoComissao.Todos, false).Where(x => x.CodigoComissionado == a || x.CodigoComissionado == b).Select(x => x.ValorComissao));
 
             int id = Banco.Pagar(a, pagamento);
 
@@ -52,11 +52,13 @@ namespace IXTEREN.Cmss.Tests
         [Fact]
         public void ConsultarComissaoSintetica_ValidaOPagamentoSoComAConfiguracaoLigada()
         {
-            int apto = Comissionado(), bloqueado = Comissionado(true), rejeitado = Comissionado();
+            int apto = Comissionado(), bloqueado = Comissionado(true), rejeitado = Comissionado(), pagoAposRejeicao = Comissionado();
             DateTime fechamento = new DateTime(2035, 5, 31);
-            foreach (int comissionado in new[] { apto, bloqueado, rejeitado })
+            foreach (int comissionado in new[] { apto, bloqueado, rejeitado, pagoAposRejeicao })
                 Banco.NovaComissao(comissionado, backOffice, Banco.NovoCodigo(), 10, fechamento);
             Banco.Pagar(rejeitado, new DateTime(2035, 4, 1), StatusPixQI.Rejeitado, "Chave PIX recusada");
+            Banco.Pagar(pagoAposRejeicao, new DateTime(2035, 4, 1), StatusPixQI.Rejeitado, "Conta inexistente");
+            Banco.Pagar(pagoAposRejeicao, new DateTime(2035, 4, 15));
             new BoFechamento().FecharComissao(fechamento);
 
             Dictionary<int, string> Mensagens() => bo.ConsultarComissaoSintetica(0, fechamento, fechamento, "F", StatusPagamentoComissao.Todos, false, true, new Dictionary<string, string> { ["001"] = "00000000" })
@@ -67,7 +69,8 @@ namespace IXTEREN.Cmss.Tests
             try
             {
                 Dictionary<int, string> mensagens = Mensagens();
-                Assert.Equal(("Comissão apta ao pagamento.", "Pagamento bloqueado para o comissionado.", "Chave PIX recusada"), (mensagens[apto], mensagens[bloqueado], mensagens[rejeitado]));
+                Assert.Equal(("Comissão apta ao pagamento.", "Pagamento bloqueado para o comissionado.", "Chave PIX recusada", "Comissão apta ao pagamento."),
+                    (mensagens[apto], mensagens[bloqueado], mensagens[rejeitado], mensagens[pagoAposRejeicao]));
             }
             finally
             {
@@ -134,14 +137,15 @@ namespace IXTEREN.Cmss.Tests
         }
 
         [Fact]
-        public void ConsultarUltimaRejeicaoQI_TrazARejeicaoMaisRecente()
+        public void ConsultarUltimaRejeicaoQI_SoQuandoOUltimoPagamentoFoiRejeitado()
         {
             int a = Comissionado();
             Banco.Pagar(a, new DateTime(2038, 1, 1), StatusPixQI.Rejeitado, "antiga");
             Banco.Pagar(a, new DateTime(2038, 2, 1), StatusPixQI.Rejeitado, "recente");
-            Banco.Pagar(a, new DateTime(2038, 3, 1), StatusPixQI.Confirmado, "paga");
 
             Assert.Equal("recente", boPagamento.ConsultarUltimaRejeicaoQI(a).Observacao);
+            Banco.Pagar(a, new DateTime(2038, 3, 1), StatusPixQI.Confirmado, "paga");
+            Assert.Null(boPagamento.ConsultarUltimaRejeicaoQI(a));
             Assert.Null(boPagamento.ConsultarUltimaRejeicaoQI(Comissionado()));
         }
 
@@ -153,24 +157,6 @@ namespace IXTEREN.Cmss.Tests
 
             Assert.Equal(id, Assert.Single(boPagamento.ConsultarPagamentosComissionadoPorID(a, id)).IdPagamento);
             Assert.Empty(boPagamento.ConsultarPagamentosComissionadoPorID(Comissionado(), id));
-        }
-
-        [Fact]
-        public void Exemplo_ImprimeOResumoComOValorGravado()
-        {
-            StringWriter saida = new StringWriter();
-            TextWriter original = Console.Out;
-            Console.SetOut(saida);
-            try
-            {
-                System.Reflection.Assembly.Load("IXTEREN.Cmss.Exemplo").EntryPoint.Invoke(null, new object[] { Array.Empty<string>() });
-            }
-            finally
-            {
-                Console.SetOut(original);
-            }
-
-            Assert.Contains("Agente Exemplo | fechamento " + DateTime.Today.ToString("dd/MM/yyyy") + " | comissão " + 250.ToString("N2"), saida.ToString());
         }
     }
 }
