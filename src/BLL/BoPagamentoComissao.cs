@@ -33,32 +33,46 @@ namespace IXTEREN.Cmss.BLL
         {
             if (!pUsarCache || !cacheComissionado.TryGetValue(pComissao.CodigoComissionado, out Comissionado comissionado))
             {
-                comissionado = new DAL.DispatcherComissionado().ConsultarComissionado(pComissao.CodigoComissionado);
+                DAL.DispatcherComissionado dspComissionado = new DAL.DispatcherComissionado();
+                comissionado = dspComissionado.ConsultarComissionado(pComissao.CodigoComissionado);
                 cacheComissionado[pComissao.CodigoComissionado] = comissionado;
             }
 
             if (comissionado == null)
+            {
                 pMensagem = "Comissionado não encontrado.";
+            }
             else if (!comissionado.Ativo)
+            {
                 pMensagem = "Comissionado inativo.";
+            }
             else if (comissionado.BloqueiaPagamento)
+            {
                 pMensagem = "Pagamento bloqueado para o comissionado.";
+            }
             else if (string.IsNullOrWhiteSpace(comissionado.NumeroBanco) || string.IsNullOrWhiteSpace(comissionado.NumeroAgencia) || string.IsNullOrWhiteSpace(comissionado.NumeroConta))
+            {
                 pMensagem = "Comissionado sem conta bancária cadastrada.";
+            }
             else if (bancosISPB != null && !bancosISPB.ContainsKey(comissionado.NumeroBanco))
+            {
                 pMensagem = string.Format("Banco {0} do comissionado sem código ISPB.", comissionado.NumeroBanco);
+            }
             else
+            {
                 pMensagem = string.Empty;
+            }
 
             return pMensagem.Length == 0;
         }
 
         /// <summary>
-        /// The agent's last payment that QI rejected; null when there is none.
+        /// The agent's last payment when QI rejected it; null when there is none or QI did not reject it.
         /// </summary>
         public PagamentoComissao ConsultarUltimaRejeicaoQI(int pCodigoComissionado)
         {
-            return new DAL.DispatcherComissao().ConsultarUltimoPagamentoStatusQI(pCodigoComissionado, TiposCmss.StatusPixQI.Rejeitado);
+            DAL.DispatcherComissao dspComissao = new DAL.DispatcherComissao();
+            return dspComissao.ConsultarUltimoPagamentoStatusQI(pCodigoComissionado, TiposCmss.StatusPixQI.Rejeitado);
         }
 
         /// <summary>
@@ -66,7 +80,8 @@ namespace IXTEREN.Cmss.BLL
         /// </summary>
         public List<PagamentoComissao> ConsultarPagamentosComissionadoPorID(int pCodigoComissionado, int pIdPagamento)
         {
-            return new DAL.DispatcherComissao().ConsultarPagamentosComissionadoPorID(pCodigoComissionado, pIdPagamento);
+            DAL.DispatcherComissao dspComissao = new DAL.DispatcherComissao();
+            return dspComissao.ConsultarPagamentosComissionadoPorID(pCodigoComissionado, pIdPagamento);
         }
     }
 }

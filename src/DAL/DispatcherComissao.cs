@@ -186,11 +186,17 @@ namespace IXTEREN.Cmss.DAL
         {
             object[] parameters = new object[] { pCodigoComissionado, pIdPagamento };
             DataSet ds = AcessoTabelasCMSS.ObterRegistros(PROC_PAGAMENTO_CONSULTA_ID, ref parameters);
-            return ds.Tables[0].Rows.Cast<DataRow>().Select(PreencherDataSetPagamento).ToList();
+            System.Collections.Generic.List<PagamentoComissao> pagamentos = new System.Collections.Generic.List<PagamentoComissao>();
+
+            foreach (DataRow row in ds.Tables[0].Rows)
+            {
+                pagamentos.Add(PreencherDataSetPagamento(row));
+            }
+            return pagamentos;
         }
 
         /// <summary>
-        /// Último pagamento do comissionado com o status QI informado; null quando não há.
+        /// Último pagamento do comissionado, quando tem o status QI informado; null quando não há ou tem outro status.
         /// </summary>
         public PagamentoComissao ConsultarUltimoPagamentoStatusQI(int pCodigoComissionado, TiposCmss.StatusPixQI pStatusQI)
         {
