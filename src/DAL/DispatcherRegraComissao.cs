@@ -289,14 +289,14 @@ namespace IXTEREN.Cmss.DAL
             regraComissaoDetalhe.Sequencial = dr.ExisteCampo("RDNRSEQ") ? dr.FieldToInt("RDNRSEQ") : 0;
             // Missing columns fall back to Nenhum, Percentual and Unico, so an absent type column
             // silently reads as those defaults.
-            regraComissaoDetalhe.TipoCalculo = dr.ExisteCampo("RDTPCALC") ? (TipoCalculoComissao)TiposCmss.ConverterTipoCalculoComissao(dr.FieldToInt("RDTPCALC")) : TipoCalculoComissao.Nenhum;
+            regraComissaoDetalhe.TipoCalculo = dr.ExisteCampo("RDTPCALC") ? TiposCmss.ConverterTipoCalculoComissao(dr.FieldToInt("RDTPCALC")) : TipoCalculoComissao.Nenhum;
             regraComissaoDetalhe.PrazoInicial = dr.ExisteCampo("RDPRAZO") ? dr.FieldToInt("RDPRAZO") : 0;
             regraComissaoDetalhe.PrazoFinal = dr.ExisteCampo("RDPRAZOFIM") ? dr.FieldToInt("RDPRAZOFIM") : 0;
             regraComissaoDetalhe.TaxaInicial = dr.ExisteCampo("RDFXTXINI") ? dr.FieldToDouble("RDFXTXINI") : 0;
             regraComissaoDetalhe.TaxaFinal = dr.ExisteCampo("RDFXTXFIM") ? dr.FieldToDouble("RDFXTXFIM") : 0;
             regraComissaoDetalhe.ValorRegraComissao = dr.ExisteCampo("RDVLRCMSS") ? dr.FieldToDouble("RDVLRCMSS") : 0;
-            regraComissaoDetalhe.TipoValorRegraComissao = dr.ExisteCampo("RDTPVLRCMSS") ? (TipoValorRegraComissao)TiposCmss.ConverterTipoValorRegraComissao(dr.FieldToString("RDTPVLRCMSS")) : TipoValorRegraComissao.Percentual;
-            regraComissaoDetalhe.TipoOperacaoComissao = dr.ExisteCampo("RDTPOPCMSS") ? (TipoOperacaoComissao)TiposCmss.ConverterTipoOperacaoComissao(dr.FieldToString("RDTPOPCMSS")) : TipoOperacaoComissao.Unico;
+            regraComissaoDetalhe.TipoValorRegraComissao = dr.ExisteCampo("RDTPVLRCMSS") ? TiposCmss.ConverterTipoValorRegraComissao(dr.FieldToString("RDTPVLRCMSS")) : TipoValorRegraComissao.Percentual;
+            regraComissaoDetalhe.TipoOperacaoComissao = dr.ExisteCampo("RDTPOPCMSS") ? TiposCmss.ConverterTipoOperacaoComissao(dr.FieldToString("RDTPOPCMSS")) : TipoOperacaoComissao.Unico;
 
             return regraComissaoDetalhe;
         }
