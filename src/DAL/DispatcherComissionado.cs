@@ -166,8 +166,6 @@ namespace IXTEREN.Cmss.DAL
             // check for null.
             if (ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
             {
-                comissionado = new Comissionado();
-                // The object created on the line above is replaced by the mapped row.
                 comissionado = PreencherDataSetComissionado(ds.Tables[0].Rows[0]);
             }
             return comissionado;

@@ -70,9 +70,6 @@ namespace IXTEREN.Cmss.DAL
 
             if (tabelaBanco.Tables.Count > 0 && tabelaBanco.Tables[0].Rows.Count > 0)
             {
-                regraComissao = new RegraComissao();
-                // The instance built on the line above is discarded; the filled row object
-                // replaces it.
                 regraComissao = PreencherDataSetRegraComissao(tabelaBanco.Tables[0].Rows[0]);
 
                 // Details and tables are fetched with the sequential from the row, not from the
