@@ -83,7 +83,7 @@ namespace IXTEREN.Cmss.Tests
         {
             int id = (int)Executar("INSERT INTO PAGAMENTO (PCCODCOM, PCVLRPGTO, PCDTPGTO, PCSTATUSQI, PCOBSERVACAO, PCCUSUPGTO, PCCHAVEPIX) VALUES (@p0, 99.5, @p1, @p2, @p3, 'pagador', @p4)",
                 comissionado, data, (int)statusQI, observacao, chavePix);
-            Executar("UPDATE COMISSAO SET CCIDPGTO = @p0, CCDTPGTO = @p1 WHERE CCCODCOM = @p2 AND CCDTFECH <> '1900-01-01' AND CCIDPGTO = 0", id, data, comissionado);
+            Executar("UPDATE COMISSAO SET CCIDPGTO = @p0, CCDTPGTO = @p1 WHERE CCCODCOM = @p2 AND CCDTFECH <> @p3 AND CCIDPGTO = 0", id, data, comissionado, Constantes.DataIndeterminada);
             return id;
         }
     }
